@@ -36,12 +36,15 @@ namespace ViceDisplay
         }
 
         /// <summary>
-        /// Takes every queued command, one reader at a time so the log keeps their order.
+        /// Takes every queued command, one reader at a time so the log keeps their order. It waits
+        /// a moment first: the till writes the same log right after a send, and ViceLog calls are
+        /// not serialized across processes.
         /// </summary>
         private static void ReadCmds(string unused)
         {
             lock (_readLock)
             {
+                Thread.Sleep(100);
                 ViceCmd cmd;
                 while ((cmd = CmdShipper.GetViceCmd()) != null)
                 {
