@@ -41,13 +41,15 @@ namespace ViceController
                 Directory.CreateDirectory(_logDirPath);
             }
             string file = Path.Combine(_logDirPath, DateTime.Now.ToString("yyyyMMdd") + ".log");
-            if (!File.Exists(file))
+            // Calls within this process are serialized; another process writing the same file is not.
+            lock (_lock)
             {
-                File.Create(file).Close();
+                if (!File.Exists(file))
+                {
+                    File.Create(file).Close();
+                }
+                File.AppendAllText(file, DateTime.Now.ToString() + ":" + msg + Environment.NewLine);
             }
-            // Calls are not serialized, so concurrent writers to the same file can raise IO
-            // exceptions.
-            File.AppendAllText(file, DateTime.Now.ToString() + ":" + msg + Environment.NewLine);
         }
         /// <summary>
         /// Deletes a file once its date plus expireDate days has passed; with 15, a file dated the

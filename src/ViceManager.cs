@@ -304,8 +304,8 @@ namespace ViceController
                     while (_viceProcess != null && DateTime.Now <= timeOut);
 
                     // Reached on timeout, when the process died, or when the start failed. The
-                    // half-started process is shut down in all three cases.
-                    if (!isStarted)
+                    // half-started process is shut down in all three cases; a start failure keeps 4.
+                    if (!isStarted && rlt != 4)
                     {
                         this.Dispose();
                         rlt = 5;
@@ -378,8 +378,9 @@ namespace ViceController
                     {
                     }
 
-                    // Always cleared, even if both the exit command and Kill failed, so IsOn turns
-                    // false and a new InitVice is allowed.
+                    // Always released and cleared, even if both the exit command and Kill failed,
+                    // so IsOn turns false and a new InitVice is allowed.
+                    _viceProcess.Dispose();
                     _viceProcess = null;
                 }
             }
@@ -775,7 +776,7 @@ namespace ViceController
                 }
 
 				//提示文字
-				if (txtMsg != null && !string.IsNullOrEmpty(txtMsg.Trim()))
+				if ((txtMsg != null && !string.IsNullOrEmpty(txtMsg.Trim())) || (soundsText != null && !string.IsNullOrEmpty(soundsText.Trim())))
 				{
 					txtList.Append(thirdSep);
 					txtList.Append(txtMsg);
@@ -854,7 +855,7 @@ namespace ViceController
 				}
 
 				//提示文字
-				if (txtMsg != null && !string.IsNullOrEmpty(txtMsg.Trim()))
+				if ((txtMsg != null && !string.IsNullOrEmpty(txtMsg.Trim())) || (soundsText != null && !string.IsNullOrEmpty(soundsText.Trim())))
 				{
 					txtList.Append(thirdSep);
 					txtList.Append(txtMsg);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace ViceController.Tests
@@ -277,7 +278,7 @@ namespace ViceController.Tests
 
             string received = Received(mark, "key:abort_spec");
             Assert.Contains("cmdType:1key:spec_list;value:" + specList + "\u0003Today only\u0003Pears on offer" + Environment.NewLine + "ScreenId:0;IsReSounds:False", received);
-            Assert.Contains("cmdType:1key:spec_list;value:" + specList + "\u0003Again" + Environment.NewLine + "ScreenId:0;IsReSounds:True", received);
+            Assert.Contains("cmdType:1key:spec_list;value:" + specList + "\u0003 \u0003Again" + Environment.NewLine + "ScreenId:0;IsReSounds:True", received);
             Assert.Contains("cmdType:1key:abort_spec;value:abort_spec", received);
         }
 
@@ -375,6 +376,27 @@ namespace ViceController.Tests
             Assert.Contains("cmdType:1key:display_qrcode_and_title;value:Join us" + Environment.NewLine
                 + "ScreenId:0;IsReSounds:False;QrCodeFilePath:/pics/qr.png;QrCodeTitle:Join us;RedFontTitle:Free gift;IsDisplay:True",
                 Received(mark, "key:display_qrcode_and_title"));
+        }
+
+        [Fact]
+        public void LogLinesWrittenAtOnceAllLand()
+        {
+            int mark = ReadLog().Length;
+
+            Task[] writers = new Task[8];
+            for (int i = 0; i < writers.Length; i++)
+            {
+                writers[i] = Task.Factory.StartNew(() =>
+                {
+                    for (int j = 0; j < 50; j++)
+                    {
+                        ViceLog.WriteLog("at once");
+                    }
+                }, TaskCreationOptions.LongRunning);
+            }
+            Task.WaitAll(writers);
+
+            Assert.Equal(400, ReadLog().Substring(mark).Split(new[] { ":at once" + Environment.NewLine }, StringSplitOptions.None).Length - 1);
         }
 
         [Fact]
