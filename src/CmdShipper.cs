@@ -27,8 +27,8 @@ namespace ViceController
         private static object _isShowItemListLock = new object();
         private static int _isShowItemList = 0;//0 不显示 1 显示
 
-        private static object _isUseSpceLock = new object();
-        private static int _isUseSpce = 1;//1 Speace 2 AD
+        private static object _isUseSpecLock = new object();
+        private static int _isUseSpec = 1;//1 Spec 2 AD
 
         public static void SetExecut(Action<string> value)
         {
@@ -151,17 +151,17 @@ namespace ViceController
         public int GetUseSpecFlag()
         {
             int status = 1;
-            lock (_isUseSpceLock)
+            lock (_isUseSpecLock)
             {
-                status = _isUseSpce;
+                status = _isUseSpec;
             }
             return status;
         }
         public static void SetUseSpecFlag(int status)
         {
-            lock (_isUseSpceLock)
+            lock (_isUseSpecLock)
             {
-                _isUseSpce = status;
+                _isUseSpec = status;
             }
         }
     }
