@@ -14,7 +14,7 @@ namespace ViceController
         /// </summary>
         static ViceLog()
         {
-            Task t = Task.Factory.StartNew(
+            Task.Factory.StartNew(
                         () =>
                         {
                             while (true)

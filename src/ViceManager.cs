@@ -651,10 +651,9 @@ namespace ViceController
 
                 rlt = Send(viceCmd);
             }
-            catch (Exception exc)
+            catch (Exception)
             {
                 // Any failure while building or sending returns false; the message is not logged.
-                string excepMsg = exc.Message;
             }
             return rlt;
         }
@@ -798,9 +797,8 @@ namespace ViceController
 
                 rlt = Send(viceCmd);
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                string excepMsg = exc.Message;
             }
             return rlt;
         }
@@ -878,9 +876,8 @@ namespace ViceController
 
 				rlt = Send(viceCmd);
 			}
-			catch (Exception exc)
+			catch (Exception)
 			{
-				string excepMsg = exc.Message;
 			}
 			return rlt;
 		}
