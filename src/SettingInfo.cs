@@ -46,10 +46,10 @@ namespace ViceController
                     {
                         // Rounding to one decimal first keeps values just over a step from moving
                         // up; 1.01 / 0.5 = 2.02, which rounds to 2.0 and gives 1.0.
-                        int bs = Convert.ToInt32(Math.Ceiling(Math.Round(value / 0.5m, 1)));
-                        if (bs > 0)
+                        int steps = Convert.ToInt32(Math.Ceiling(Math.Round(value / 0.5m, 1)));
+                        if (steps > 0)
                         {
-                            _playPicSpeed = bs * 0.5m;
+                            _playPicSpeed = steps * 0.5m;
                         }                        
                     }
                     catch (Exception)
@@ -80,16 +80,16 @@ namespace ViceController
             // Throws on null because there is no guard, unlike the other string setters.
             set { _itemPicFormat = value.Trim(); }
         }
-        private String _qRCodePath = String.Empty;
+        private String _qrCodePath = String.Empty;
 
         public String QRCodePath
         {
-            get { return _qRCodePath; }
+            get { return _qrCodePath; }
             set 
             {
                 if (value != null && !String.IsNullOrEmpty(value.Trim()))
                 {
-                    _qRCodePath = value.Trim();
+                    _qrCodePath = value.Trim();
                 }
             }
         }

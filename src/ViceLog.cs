@@ -52,10 +52,10 @@ namespace ViceController
             }
         }
         /// <summary>
-        /// Deletes a file once its date plus expireDate days has passed; with 15, a file dated the
+        /// Deletes a file once its date plus expireDays days has passed; with 15, a file dated the
         /// 1st goes on or after the 16th at the current time of day.
         /// </summary>
-        private static void ClearLogData(int expireDate = 15)
+        private static void ClearLogData(int expireDays = 15)
         {
             try
             {
@@ -73,7 +73,7 @@ namespace ViceController
                         // 2024/01/05; a shorter or non-date name throws and ends this whole pass.
                         fileName = fileName.Substring(0, 4) + "/" + fileName.Substring(4, 2) + "/" + fileName.Substring(6, 2);
                         DateTime time = DateTime.Parse(fileName);
-                        if (time.AddDays(expireDate) <= DateTime.Now)
+                        if (time.AddDays(expireDays) <= DateTime.Now)
                         {
                             File.Delete(files[i]);
                         }
@@ -93,7 +93,7 @@ namespace ViceController
                         string fileName = Path.GetFileNameWithoutExtension(files[j]);
                         fileName = fileName.Substring(0, 4) + "/" + fileName.Substring(4, 2) + "/" + fileName.Substring(6, 2);
                         DateTime time = DateTime.Parse(fileName);
-                        if (time.AddDays(expireDate) <= DateTime.Now)
+                        if (time.AddDays(expireDays) <= DateTime.Now)
                         {
                             File.Delete(files[j]);
                         }

@@ -622,9 +622,9 @@ namespace ViceController
                 }
 
                 //选中的行号
-                int ri = currentRowIndex == int.MinValue || currentRowIndex == int.MaxValue ? -1 : currentRowIndex;
+                int selectedRowIndex = currentRowIndex == int.MinValue || currentRowIndex == int.MaxValue ? -1 : currentRowIndex;
                 txtList.Append(thirdSep);
-                txtList.Append(ri);
+                txtList.Append(selectedRowIndex);
                 //合计数量
                 string tmp = totalQty == null ? "" : totalQty.Trim();
                 txtList.Append(thirdSep);
@@ -1107,7 +1107,7 @@ namespace ViceController
             return Send(viceCmd);
         }
 
-		public bool DisplayCustomQRCodeAndTitle(string qrCodeFilePath, string title, string redFontTitle,bool isDispaly)
+		public bool DisplayCustomQRCodeAndTitle(string qrCodeFilePath, string title, string redFontTitle,bool isDisplay)
 		{
 			Dictionary<string, string> cmds = new Dictionary<string, string>();
 			// The title goes both into the command value and into QrCodeTitle.
@@ -1119,8 +1119,7 @@ namespace ViceController
 			viceCmd.ScreenId = 0;
 			viceCmd.QrCodeFilePath = qrCodeFilePath;
 			viceCmd.QrCodeTitle = title;
-			// isDispaly is passed through unchanged as IsDisplay.
-			viceCmd.IsDisplay = isDispaly;
+			viceCmd.IsDisplay = isDisplay;
 			viceCmd.RedFontTitle = redFontTitle;
 
 			return Send(viceCmd);
